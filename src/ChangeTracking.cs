@@ -76,14 +76,12 @@ namespace TrackChanges
             _tableName = tableName;
             _indexes = indexes;
             _tableChanges = new Dictionary<string, string>();
-            INotifyPropertyChanged inpObject;
 
             foreach (var dataItem in dataCollection)
             {
                 // Every item must implement INotifyPropertyChanged; the cast throws on the first
                 // item that does not.
-                inpObject = (INotifyPropertyChanged)dataItem;
-                inpObject.PropertyChanged += Notifychanges;
+                ((INotifyPropertyChanged)dataItem).PropertyChanged += Notifychanges;
             }
         }
 
